@@ -432,33 +432,36 @@ namespace TelbeNia
         }
 
         /// <summary>
-        /// Runs one pass only: there is no loop on keepProcessLive, so the thread ends after the
-        /// sleep and stop just finds it finished.
+        /// Reloads race and stage on every pass, like LiveConcorrente, until stop clears
+        /// keepProcessLive.
         /// </summary>
         private void Live()
         {
             ProcessLive processLive = new ProcessLive();
-            ProcessRefreshProva procRefresh = new ProcessRefreshProva();
-            string prova;
-            string etapa;
-            int provaID = 0;
-            int etapaID = 0;
-            bool ret = procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
-            string erro;
-            processLive.run(prova, etapa, provaID, etapaID,
-                                Properties.Settings.Default.Username_ftp, 
-                                Properties.Settings.Default.Password_ftp,
-                                Properties.Settings.Default.Endereco_FTP + liveUniqueName,
-                                Properties.Settings.Default.Endereco_TMP + liveUniqueName,
-                                Properties.Settings.Default.Endereco_FTP + liveConcorrentesUniqueName,
-                                Properties.Settings.Default.Endereco_TMP + liveConcorrentesUniqueName,
-                                liveConcorrentesUniqueName,
-                                out erro);
-            if (erro != null && erro.Length > 0)
-                ChangeLive(this, new CustomEventArgs(erro));
-            else
-                ChangeLive(this, new CustomEventArgs(DateTime.Now.ToString()));
-            Thread.Sleep(timeoutLive);                
+            while (keepProcessLive)
+            {
+                ProcessRefreshProva procRefresh = new ProcessRefreshProva();
+                string prova;
+                string etapa;
+                int provaID = 0;
+                int etapaID = 0;
+                bool ret = procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
+                string erro;
+                processLive.run(prova, etapa, provaID, etapaID,
+                                    Properties.Settings.Default.Username_ftp, 
+                                    Properties.Settings.Default.Password_ftp,
+                                    Properties.Settings.Default.Endereco_FTP + liveUniqueName,
+                                    Properties.Settings.Default.Endereco_TMP + liveUniqueName,
+                                    Properties.Settings.Default.Endereco_FTP + liveConcorrentesUniqueName,
+                                    Properties.Settings.Default.Endereco_TMP + liveConcorrentesUniqueName,
+                                    liveConcorrentesUniqueName,
+                                    out erro);
+                if (erro != null && erro.Length > 0)
+                    ChangeLive(this, new CustomEventArgs(erro));
+                else
+                    ChangeLive(this, new CustomEventArgs(DateTime.Now.ToString()));
+                Thread.Sleep(timeoutLive);                
+            }
         }
 
         /// <summary>
