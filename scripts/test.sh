@@ -3,6 +3,6 @@
 set -e
 cd "$(dirname "$0")/.."
 . scripts/services.sh
-iniciar_servicos > /dev/null
+iniciar_servicos
 trap parar_servicos EXIT
 dotnet test tests
