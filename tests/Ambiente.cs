@@ -21,7 +21,8 @@ namespace TelbeNia.Tests
     public static class Ambiente
     {
         public const string Ftp = "ftp://127.0.0.1:2121/upload/";
-        public static readonly DateTime Agora = DateTime.Now.Date.AddHours(DateTime.Now.Hour).AddMinutes(DateTime.Now.Minute);
+        // Whole minutes, so that the times read back are the ones written.
+        public static readonly DateTime Agora = DateTime.Today.AddMinutes((int)DateTime.Now.TimeOfDay.TotalMinutes);
 
         public static string Operacional
         {

@@ -232,8 +232,6 @@ namespace SqlServerStandIn
                             return b[0] != 0 ? 1L : 0L;
                         if (tipo == 0x6D)
                             return n == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
-                        if (n == 4)
-                            return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2));
                         return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) / 0.3));
                     case 0xE7: case 0xEF: case 0xA7: case 0xAF:
                         bool plp = U16() == 0xFFFF;
