@@ -21,6 +21,7 @@ namespace SqlServerStandIn
 
     public class Banco
     {
+        private static readonly Regex DateAdd = new Regex(@"\bdateadd\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex Data = new Regex(@"^\d{4}-\d{2}-\d{2}( \d{2}:\d{2}(:\d{2}(\.\d+)?)?)?$");
         private readonly SqliteConnection sqlite = new SqliteConnection("Data Source=:memory:");
         private int chamada = 0;
@@ -106,12 +107,12 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Rewrites what SQLite lacks: three-part names, dateadd(hh, n, d), parameter case.</summary>
-        public static string Reescrever(string sql)
+        private static string Reescrever(string sql)
         {
             sql = Regex.Replace(sql, @"(?:\[?[A-Za-z_]\w*\]?\.){2}(\[?[A-Za-z_]\w*\]?)", "$1");
             Match m;
             int inicio = 0;
-            while ((m = new Regex(@"\bdateadd\s*\(", RegexOptions.IgnoreCase).Match(sql, inicio)).Success)
+            while ((m = DateAdd.Match(sql, inicio)).Success)
             {
                 int nivel = 0, fim = m.Index + m.Length - 1;
                 List<int> virgulas = new List<int>();
