@@ -15,23 +15,23 @@ namespace TelbeNia
         {
             // The placeholders are filled in the order server, database, user, password.
             string connString = @"Server={0};Database={1};uid={2};pwd={3};";
-            SqlConnection conn = new SqlConnection(string.Format(connString,
+            using (SqlConnection conn = new SqlConnection(string.Format(connString,
                 LocationManager.SRServiceName,
                 LocationManager.SRDB,
                 LocationManager.SRUser,
-                LocationManager.SRPass));
+                LocationManager.SRPass)))
+            {
+                // If Open or ExecuteNonQuery throws, the using block still closes the connection.
+                conn.Open();
 
-            // An exception in Open or ExecuteNonQuery skips Close, so the connection is not
-            // closed.
-            conn.Open();
+                SqlCommand cmd = new SqlCommand("ProcP1", conn);
+                cmd.CommandTimeout = Processes.DBConstants.Timeout;
+                cmd.CommandType = CommandType.StoredProcedure;
+                // ProcP1 takes no parameters and runs against the reporting database.
+                cmd.ExecuteNonQuery();
 
-            SqlCommand cmd = new SqlCommand("ProcP1", conn);
-            cmd.CommandTimeout = Processes.DBConstants.Timeout;
-            cmd.CommandType = CommandType.StoredProcedure;
-            // ProcP1 takes no parameters and runs against the reporting database.
-            cmd.ExecuteNonQuery();
-
-            conn.Close();
+                conn.Close();
+            }
         }
     }
 }

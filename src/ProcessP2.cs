@@ -19,32 +19,33 @@ namespace TelbeNia
             // operational one passed to the procedure.
             string connString = @"Server={0};Database={1};uid={2};pwd={3};";
 
-            SqlConnection conn = new SqlConnection(string.Format(connString,
+            using (SqlConnection conn = new SqlConnection(string.Format(connString,
                 LocationManager.SRServiceName,
                 LocationManager.SRDB,
                 LocationManager.SRUser,
-                LocationManager.SRPass));
+                LocationManager.SRPass)))
+            {
+                conn.Open();
 
-            conn.Open();
+                SqlCommand cmd = new SqlCommand("ProcP2", conn);
+                cmd.CommandTimeout = Processes.DBConstants.Timeout;
+                cmd.CommandType = CommandType.StoredProcedure;
+                // The full operational connection string, password included, is sent as a parameter
+                // value.
+                cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString, 
+                    LocationManager.ServiceName,
+                    LocationManager.DB,
+                    LocationManager.User,
+                    LocationManager.Pass));
+                // The IDs are sent as text, not as integers.
+                cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
+                cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
 
-            SqlCommand cmd = new SqlCommand("ProcP2", conn);
-            cmd.CommandTimeout = Processes.DBConstants.Timeout;
-            cmd.CommandType = CommandType.StoredProcedure;
-            // The full operational connection string, password included, is sent as a parameter
-            // value.
-            cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString, 
-                LocationManager.ServiceName,
-                LocationManager.DB,
-                LocationManager.User,
-                LocationManager.Pass));
-            // The IDs are sent as text, not as integers.
-            cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
-            cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
+                // If this throws, the using block still closes the connection.
+                cmd.ExecuteNonQuery();
 
-            // An exception here leaves the connection open, because Close is not reached.
-            cmd.ExecuteNonQuery();
-
-            conn.Close();
+                conn.Close();
+            }
         }
     }
 }

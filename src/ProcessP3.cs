@@ -18,31 +18,32 @@ namespace TelbeNia
             // as @cnnStr.
             string connString = @"Server={0};Database={1};uid={2};pwd={3};";
 
-            SqlConnection conn = new SqlConnection(string.Format(connString,
+            using (SqlConnection conn = new SqlConnection(string.Format(connString,
                 LocationManager.SRServiceName,
                 LocationManager.SRDB,
                 LocationManager.SRUser,
-                LocationManager.SRPass));
+                LocationManager.SRPass)))
+            {
+                conn.Open();
 
-            conn.Open();
+                SqlCommand cmd = new SqlCommand("ProcP3", conn);
+                cmd.CommandTimeout = Processes.DBConstants.Timeout;
+                // Parameters are added before CommandType is set; this order has no effect on how they
+                // are sent.
+                cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
+                // The operational credentials go to ProcP3 inside this string.
+                cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString,
+                    LocationManager.ServiceName,
+                    LocationManager.DB,
+                    LocationManager.User,
+                    LocationManager.Pass));
+                cmd.CommandType = CommandType.StoredProcedure;
 
-            SqlCommand cmd = new SqlCommand("ProcP3", conn);
-            cmd.CommandTimeout = Processes.DBConstants.Timeout;
-            // Parameters are added before CommandType is set; this order has no effect on how they
-            // are sent.
-            cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
-            // The operational credentials go to ProcP3 inside this string.
-            cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString,
-                LocationManager.ServiceName,
-                LocationManager.DB,
-                LocationManager.User,
-                LocationManager.Pass));
-            cmd.CommandType = CommandType.StoredProcedure;
+                // If this throws, the using block still closes the connection.
+                cmd.ExecuteNonQuery();
 
-            // An exception here skips Close.
-            cmd.ExecuteNonQuery();
-
-            conn.Close();
+                conn.Close();
+            }
         }
     }
 }

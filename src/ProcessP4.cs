@@ -18,31 +18,32 @@ namespace TelbeNia
             // This template fills both the reporting connection and the @cnnStr value for ProcP4.
             string connString = @"Server={0};Database={1};uid={2};pwd={3};";
 
-            SqlConnection conn = new SqlConnection(string.Format(connString,
+            using (SqlConnection conn = new SqlConnection(string.Format(connString,
                 LocationManager.SRServiceName,
                 LocationManager.SRDB,
                 LocationManager.SRUser,
-                LocationManager.SRPass));
+                LocationManager.SRPass)))
+            {
+                conn.Open();
 
-            conn.Open();
+                SqlCommand cmd = new SqlCommand("ProcP4", conn);
+                cmd.CommandTimeout = Processes.DBConstants.Timeout;
+                cmd.CommandType = CommandType.StoredProcedure;
+                // @cnnStr carries the operational login, password included, for the procedure to use.
+                cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString,
+                    LocationManager.ServiceName,
+                    LocationManager.DB,
+                    LocationManager.User,
+                    LocationManager.Pass));
+                // provaID and etapaID are sent as text.
+                cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
+                cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
 
-            SqlCommand cmd = new SqlCommand("ProcP4", conn);
-            cmd.CommandTimeout = Processes.DBConstants.Timeout;
-            cmd.CommandType = CommandType.StoredProcedure;
-            // @cnnStr carries the operational login, password included, for the procedure to use.
-            cmd.Parameters.AddWithValue("@cnnStr", string.Format(connString,
-                LocationManager.ServiceName,
-                LocationManager.DB,
-                LocationManager.User,
-                LocationManager.Pass));
-            // provaID and etapaID are sent as text.
-            cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
-            cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
+                // If this throws, the using block still closes the connection.
+                cmd.ExecuteNonQuery();
 
-            // If this throws, Close is not reached and the connection stays open.
-            cmd.ExecuteNonQuery();
-
-            conn.Close();
+                conn.Close();
+            }
         }
     }
 }

@@ -18,26 +18,27 @@ namespace TelbeNia
             string connString = @"Server={0};Database={1};uid={2};pwd={3};";
             // Unlike ProcP2 to ProcP4, this connects straight to the operational database with the
             // operational login.
-            SqlConnection conn = new SqlConnection(string.Format(connString,
+            using (SqlConnection conn = new SqlConnection(string.Format(connString,
                 LocationManager.ServiceName,
                 LocationManager.DB,
                 LocationManager.User,
-                LocationManager.Pass));
+                LocationManager.Pass)))
+            {
+                conn.Open();
 
-            conn.Open();
-
-            // The procedure here is named P5, not ProcP5.
-            SqlCommand cmd = new SqlCommand("P5", conn);
-            cmd.CommandTimeout = Processes.DBConstants.Timeout;
-            cmd.CommandType = CommandType.StoredProcedure;
-            // No @cnnStr is sent, since the procedure already runs on the operational side.
-            cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
-            cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
+                // The procedure here is named P5, not ProcP5.
+                SqlCommand cmd = new SqlCommand("P5", conn);
+                cmd.CommandTimeout = Processes.DBConstants.Timeout;
+                cmd.CommandType = CommandType.StoredProcedure;
+                // No @cnnStr is sent, since the procedure already runs on the operational side.
+                cmd.Parameters.AddWithValue("@provaID", provaID.ToString());
+                cmd.Parameters.AddWithValue("@etapaID", etapaID.ToString());
             
-            // An exception here skips Close.
-            cmd.ExecuteNonQuery();
+                // If this throws, the using block still closes the connection.
+                cmd.ExecuteNonQuery();
 
-            conn.Close();
+                conn.Close();
+            }
         }
     }
 }

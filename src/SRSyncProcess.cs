@@ -201,9 +201,9 @@ namespace TelbeNia
         }
 
         /// <summary>
-        /// Clears the loop flag and waits up to 5 seconds for the current pass to finish. The entry
-        /// is removed even if the thread is still running after that wait, so a later start can
-        /// launch a second thread.
+        /// Clears the loop flag and waits up to 5 seconds for the current pass to finish. A thread
+        /// still running after that wait, most often in its sleep, is aborted and waited for, so the
+        /// entry is removed only with its thread and a later start cannot run a second one.
         /// </summary>
         public bool stop(Process process)
         {
@@ -214,42 +214,54 @@ namespace TelbeNia
                 {
                     case Process.GPRS:
                         keepProcessGprs = false;
-                        runningProcesses[Process.GPRS].Join(5000);
+                        if (!runningProcesses[Process.GPRS].Join(5000))
+                            runningProcesses[Process.GPRS].Abort();
+                        runningProcesses[Process.GPRS].Join();
                         ret = true;
                         runningProcesses.Remove(Process.GPRS);
                         break;
 
                     case Process.SafetyGprs:
                         keepProcessSafetyGprs = false;
-                        runningProcesses[Process.SafetyGprs].Join(5000);
+                        if (!runningProcesses[Process.SafetyGprs].Join(5000))
+                            runningProcesses[Process.SafetyGprs].Abort();
+                        runningProcesses[Process.SafetyGprs].Join();
                         runningProcesses.Remove(Process.SafetyGprs);
                         ret = true;
                         break;
 
                     case Process.SafetyGprsCmd:
                         keepProcessSafetyGprsCmd = false;
-                        runningProcesses[Process.SafetyGprsCmd].Join(5000);
+                        if (!runningProcesses[Process.SafetyGprsCmd].Join(5000))
+                            runningProcesses[Process.SafetyGprsCmd].Abort();
+                        runningProcesses[Process.SafetyGprsCmd].Join();
                         runningProcesses.Remove(Process.SafetyGprsCmd);
                         ret = true;
                         break;
 
                     case Process.P5:
                         keepProcessP5 = false;
-                        runningProcesses[Process.P5].Join(5000);
+                        if (!runningProcesses[Process.P5].Join(5000))
+                            runningProcesses[Process.P5].Abort();
+                        runningProcesses[Process.P5].Join();
                         runningProcesses.Remove(Process.P5);
                         ret = true;
                         break;
 
                     case Process.Live:
                         keepProcessLive = false;
-                        runningProcesses[Process.Live].Join(5000);
+                        if (!runningProcesses[Process.Live].Join(5000))
+                            runningProcesses[Process.Live].Abort();
+                        runningProcesses[Process.Live].Join();
                         runningProcesses.Remove(Process.Live);
                         ret = true;
                         break;
 
                     case Process.LiveConcorrentes:
                         keepProcessLiveConcorrente = false;
-                        runningProcesses[Process.LiveConcorrentes].Join(5000);
+                        if (!runningProcesses[Process.LiveConcorrentes].Join(5000))
+                            runningProcesses[Process.LiveConcorrentes].Abort();
+                        runningProcesses[Process.LiveConcorrentes].Join();
                         runningProcesses.Remove(Process.LiveConcorrentes);
                         ret = true;
                         break;

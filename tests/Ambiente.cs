@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Xml.Linq;
 using TelbeNia.Properties;
 using Xunit;
@@ -121,6 +122,14 @@ namespace TelbeNia.Tests
             Assert.True(sync.stop(processo));
             Assert.Equal(passagens, recebidas.Count);
             return recebidas;
+        }
+
+        /// <summary>The connections to the SQL Server stand-in still in use: idle pooled ones are closed first.</summary>
+        public static int Ligacoes()
+        {
+            SqlConnection.ClearAllPools();
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == 14330 && c.State == TcpState.Established);
         }
 
         /// <summary>Downloads an uploaded KML from the FTP server.</summary>

@@ -33,6 +33,22 @@ namespace TelbeNia.Tests
         }
 
         [Fact]
+        public void Gprs_StopEStartDuranteOIntervaloDeixamUmSoWorker()
+        {
+            SemaphoreSlim passagens = new SemaphoreSlim(0);
+            sync.ChangeGprs += (s, ca) => passagens.Release();
+            Assert.True(sync.start(SRSyncProcess.Process.GPRS, 6));
+            Assert.True(passagens.Wait(30000));
+            // The first worker sleeps past stop's 5 second wait.
+            Assert.True(sync.stop(SRSyncProcess.Process.GPRS));
+            Assert.True(sync.start(SRSyncProcess.Process.GPRS, 6));
+            Assert.True(passagens.Wait(30000));
+
+            Assert.False(passagens.Wait(2000));
+            Assert.True(sync.stop(SRSyncProcess.Process.GPRS));
+        }
+
+        [Fact]
         public void SafetyGprs_PassaLigacaoOperacionalEIdsDaEtapaEmCurso()
         {
             string prova, etapa;
@@ -107,9 +123,11 @@ namespace TelbeNia.Tests
             Ambiente.Executar("insert into marco values (1, 10, -8.61, 41.15, 'Partida', 3, 0), (1, 10, -8.63, 41.17, 'Zona', 4, 1), " +
                               "(1, 10, -8.64, 41.18, 'Chegada', 3, 0), (1, 10, -8.65, 41.19, 'Controlo', 5, 0)");
             string kml = Ambiente.Novo("data.kml"), concorrentes = Ambiente.Novo("concorrentes.kml");
+            int ligacoes = Ambiente.Ligacoes();
             List<string> mensagens = Ambiente.Passagens(sync, SRSyncProcess.Process.Live, 2, kml, concorrentes);
 
             DateTime.Parse(mensagens[1]);
+            Assert.Equal(ligacoes, Ambiente.Ligacoes());
             XDocument doc = Ambiente.Kml(kml);
             Assert.Equal("-8.61,41.15,0 -8.62,41.16,0 -8.64,41.18,0 ", Ambiente.Elementos(doc, "LineString")[0].Value);
             Assert.Equal(new[] { "Partida", "Chegada", "Controlo" },
@@ -129,7 +147,9 @@ namespace TelbeNia.Tests
                               "(2, 101, 1, 501, 10, @p1, 41.16, -8.62, 95, 85, 121.0, 9, 0, 0, null, null, null), " +
                               "(3, 102, 1, 502, 10, @p1, 41.17, -8.63, 0, 0, 118.0, 7, 0, 0, null, null, null)", fix.AddMinutes(-5), fix);
             string concorrentes = Ambiente.Novo("concorrentes.kml");
+            int ligacoes = Ambiente.Ligacoes();
             Ambiente.Passagens(sync, SRSyncProcess.Process.LiveConcorrentes, 1, Ambiente.Novo("data.kml"), concorrentes);
+            Assert.Equal(ligacoes, Ambiente.Ligacoes());
 
             List<XElement> veiculos = Ambiente.Elementos(Ambiente.Kml(concorrentes), "Placemark");
             Assert.Equal(new[] { "101", "102" }, veiculos.Select(v => Ambiente.Elementos(v, "name")[0].Value));

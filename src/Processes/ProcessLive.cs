@@ -34,10 +34,11 @@ namespace TelbeNia.Processes
         {
 
             errorMessage = string.Empty;
+            SqlConnection con = null;
             try
             {
                 string connectionString = "Server={0};Database={1};uid={2};pwd={3};";
-                SqlConnection con = new SqlConnection(String.Format(connectionString,LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass));
+                con = new SqlConnection(String.Format(connectionString,LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass));
                 con.Open();
                 string sql = "select posicaoid, longitude, latitude FROM [CynoTro].[dbo].[RotaMain] where provaid = @provaID and etapaid = @etapaID order by posicaoid";
                 SqlCommand com = new SqlCommand(sql, con);
@@ -71,6 +72,7 @@ namespace TelbeNia.Processes
                     marco.GrupoImagem = rs.GetInt32(3);
                     marcos.Add(marco);
                 }
+                rs.Close();
 
                 // One style and one style map are written per distinct image group, so placemarks
                 // sharing a group reuse them; both ids derive from the group number, for example
@@ -370,6 +372,11 @@ namespace TelbeNia.Processes
                 // nothing is rethrown.
                 errorMessage = e.Message;
             }
+            finally
+            {
+                if (con != null)
+                    con.Close();
+            }
         }
 
         public void runConcorrente(string prova
@@ -391,11 +398,12 @@ namespace TelbeNia.Processes
             errorMessage = string.Empty;
             FileStream fileStream = null;
             XmlTextWriter xmlWriter = null;
+            SqlConnection con = null;
 
             try
             {
                 string connectionString = "Server={0};Database={1};uid={2};pwd={3};";
-                SqlConnection con = new SqlConnection(String.Format(connectionString, LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass));
+                con = new SqlConnection(String.Format(connectionString, LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass));
                 con.Open();
 
                 // For each vehicle in the given prova and etapa this returns one row: the highest
@@ -474,6 +482,7 @@ namespace TelbeNia.Processes
                     participacaoProva.outputs = rs.GetInt32(13);
                     participacoesProvas.Add(participacaoProva);
                 }
+                rs.Close();
 
                 fileStream = new FileStream(sourceConcorrente, FileMode.Create);
                 xmlWriter = new XmlTextWriter(fileStream, System.Text.Encoding.UTF8);
@@ -598,6 +607,11 @@ namespace TelbeNia.Processes
                     fileStream.Close();
                 }
             }
+            finally
+            {
+                if (con != null)
+                    con.Close();
+            }
         }
 
         private void lazyLoadPilotos(int provaID)
@@ -616,23 +630,25 @@ namespace TelbeNia.Processes
 
 
                 string connectionString = "Server={0};Database={1};uid={2};pwd={3};";
-                SqlConnection con = new SqlConnection(String.Format(connectionString, LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass));
-                con.Open();
-                string sql = "select veiculoid, nome from [CynoTro].[dbo].participacaoProva " +
-                             " inner join [CynoTro].[dbo].pessoa on pessoaid = pilotoid where provaid = @provaID";
-                SqlCommand com = new SqlCommand(sql, con);
-                com.Parameters.AddWithValue("@provaID", provaID);
-                SqlDataReader rs = com.ExecuteReader();
-                // Clearing before reading means a failed query leaves lazyload false and the next
-                // call retries.
-                this.pilotos.Clear();
-                while (rs.Read())
+                using (SqlConnection con = new SqlConnection(String.Format(connectionString, LocationManager.ServiceName, LocationManager.DB, LocationManager.User, LocationManager.Pass)))
                 {
-                    Piloto p = new Piloto(rs.GetInt32(0), rs.GetString(1));
-                    // Dictionary.Add throws on a duplicate key, so two participations with the
-                    // same veiculoid in one prova make this method throw; runConcorrente calls it
-                    // before its try block, so that exception reaches the caller.
-                    pilotos.Add(rs.GetInt32(0), p);
+                    con.Open();
+                    string sql = "select veiculoid, nome from [CynoTro].[dbo].participacaoProva " +
+                                 " inner join [CynoTro].[dbo].pessoa on pessoaid = pilotoid where provaid = @provaID";
+                    SqlCommand com = new SqlCommand(sql, con);
+                    com.Parameters.AddWithValue("@provaID", provaID);
+                    SqlDataReader rs = com.ExecuteReader();
+                    // Clearing before reading means a failed query leaves lazyload false and the next
+                    // call retries.
+                    this.pilotos.Clear();
+                    while (rs.Read())
+                    {
+                        Piloto p = new Piloto(rs.GetInt32(0), rs.GetString(1));
+                        // Dictionary.Add throws on a duplicate key, so two participations with the
+                        // same veiculoid in one prova make this method throw; runConcorrente calls it
+                        // before its try block, so that exception reaches the caller.
+                        pilotos.Add(rs.GetInt32(0), p);
+                    }
                 }
 
                 this.lazyload = true;
@@ -693,6 +709,9 @@ namespace TelbeNia.Processes
             catch(Exception e) {
                 retVal = false;
                 errorMessage = e.Message;
+                // Abort closes the request stream and the FTP connections that a failed upload
+                // left open.
+                ftpRequest.Abort();
             }
             finally {
                 // Disposing again after the explicit close in the try block has no further effect;
