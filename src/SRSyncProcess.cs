@@ -290,9 +290,8 @@ namespace TelbeNia
                         provaID = int.Parse(this.provaID);
                         etapaID = int.Parse(this.etapaID);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        ;
                     }
 
                     processP4.run(provaID, etapaID);
@@ -352,9 +351,8 @@ namespace TelbeNia
                     provaID = int.Parse(this.provaID);
                     etapaID = int.Parse(this.etapaID);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ;
                 }
                 processP2.run(provaID, etapaID);
                 this.ChangeSafetyGprs(this, new CustomEventArgs(DateTime.Now.ToString()));
@@ -373,9 +371,8 @@ namespace TelbeNia
                 {
                     provaID = int.Parse(this.provaID);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ;
                 }
                 processP3.run(provaID);
                 this.ChangeSafetyGprsCmd(this, new CustomEventArgs(DateTime.Now.ToString()));
@@ -395,9 +392,8 @@ namespace TelbeNia
                     provaID = int.Parse(this.provaID);
                     etapaID = int.Parse(this.etapaID);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ;
                 }
                 processP5.run(provaID, etapaID);
                 this.ChangeP5(this, new CustomEventArgs(DateTime.Now.ToString()));
@@ -421,7 +417,7 @@ namespace TelbeNia
                 string etapa;
                 int provaID = 0;
                 int etapaID = 0;
-                bool ret = procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
+                procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
                 
                 string erro;
                 processLive.runConcorrente(prova, etapa, provaID, etapaID,
@@ -457,7 +453,7 @@ namespace TelbeNia
                 string etapa;
                 int provaID = 0;
                 int etapaID = 0;
-                bool ret = procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
+                procRefresh.refresh(out prova, out etapa, out provaID, out etapaID);
                 string erro;
                 processLive.run(prova, etapa, provaID, etapaID,
                                     Properties.Settings.Default.Username_ftp, 
@@ -491,9 +487,8 @@ namespace TelbeNia
                     currProcess.Value.Abort();
                     currProcess.Value.Join();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-
                 }
             }
         }
