@@ -86,7 +86,7 @@ namespace TelbeNia.Processes
 
                 // FileMode.Create overwrites any earlier file at this path.
                 FileStream fileStream = new FileStream(sourcefile, FileMode.Create);
-                XmlTextWriter xmlWriter = new XmlTextWriter(fileStream, System.Text.Encoding.UTF8);
+                XmlTextWriter xmlWriter = new XmlTextWriter(fileStream, Encoding.UTF8);
                 xmlWriter.Formatting = Formatting.Indented;
 
                 xmlWriter.WriteStartDocument();
@@ -315,13 +315,13 @@ namespace TelbeNia.Processes
                                                     "<p><em>GPS:</em> Lat N 00°00’00” Long W 00°00’00”</p>" +
                                                     "<p><em>Contacto:</em> +000 000 000 000</p>" +
                                                     "<p><em>Fax:</em> +000 000 000 001</p> " +
-                                                    "<p><em>e-mail:</em> <a href=\"mailto:contact@tracking.example\">contact@tracking.example</a></p>", Properties.Settings.Default.Path_site, TelbeNia.Properties.Settings.Default.Paht_IMG_EARTH);
+                                                    "<p><em>e-mail:</em> <a href=\"mailto:contact@tracking.example\">contact@tracking.example</a></p>", Settings.Default.Path_site, Settings.Default.Paht_IMG_EARTH);
                         xmlWriter.WriteCData(d);
                         xmlWriter.WriteEndElement();
 
                         xmlWriter.WriteStartElement("Icon");
                         xmlWriter.WriteStartElement("href");
-                        xmlWriter.WriteString(Properties.Settings.Default.Paht_IMG_EARTH);
+                        xmlWriter.WriteString(Settings.Default.Paht_IMG_EARTH);
                         xmlWriter.WriteEndElement();
                         xmlWriter.WriteEndElement();
 
@@ -485,7 +485,7 @@ namespace TelbeNia.Processes
                 rs.Close();
 
                 fileStream = new FileStream(sourceConcorrente, FileMode.Create);
-                xmlWriter = new XmlTextWriter(fileStream, System.Text.Encoding.UTF8);
+                xmlWriter = new XmlTextWriter(fileStream, Encoding.UTF8);
 
                 // This file uses the older KML 2.0 namespace, unlike the main route file.
                 xmlWriter.WriteStartDocument();
@@ -664,7 +664,7 @@ namespace TelbeNia.Processes
 
             FileInfo fileInf = new FileInfo(sourcefilepath);
             // uploadpath must be a full ftp URI, since new Uri throws on a relative path.
-            FtpWebRequest ftpRequest = ((FtpWebRequest)FtpWebRequest.Create(new Uri(uploadpath)));
+            FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(new Uri(uploadpath));
             ftpRequest.Credentials = new NetworkCredential(user,pass);
             
            
@@ -686,7 +686,7 @@ namespace TelbeNia.Processes
             FileStream fs_in = fileInf.OpenRead();
 
             try {
-                System.IO.Stream strm = ftpRequest.GetRequestStream();
+                Stream strm = ftpRequest.GetRequestStream();
                 // Read from the file stream 2kb at a time
                 int contentLen = fs_in.Read(buff, 0, buffLength);
 
